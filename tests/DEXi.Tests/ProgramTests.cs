@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DEXi.Tests
+{
+    public class ProgramTests
+    {
+        [Fact]
+        public void DEXRulePrintsComplexRulesOfEveryAggregateAttribute()
+        {
+            Assert.Equal(new string[]
+            {
+                "1)    <=some         fail           |poor|",
+                "------------------------------------------",
+                "2)    <=some         pass           |fair|",
+                "3)    much           fail           |fair|",
+                "------------------------------------------",
+                "4)    much           pass           |good|",
+                "------------------------------------------"
+            }, SkillsRules("candidate.dxi"));
+        }
+
+        [Fact]
+        public void JRulePrintsComplexRulesWhenChosen()
+        {
+            Assert.Equal(new string[]
+            {
+                "1)    <=some         fail           |poor|",
+                "------------------------------------------",
+                "2)    much           fail           |fair|",
+                "3)    <=some         pass           |fair|",
+                "------------------------------------------",
+                "4)    much           pass           |good|",
+                "------------------------------------------"
+            }, SkillsRules("candidate.dxi", "j"));
+        }
+
+        [Fact]
+        public void NoModelPrintsUsageAndFails()
+        {
+            StringWriter error = new StringWriter();
+            TextWriter oldError = Console.Error;
+            Console.SetError(error);
+            try
+            {
+                Assert.Equal(1, Program.Main(new string[0]));
+            }
+            finally
+            {
+                Console.SetError(oldError);
+            }
+            Assert.StartsWith("Usage:", error.ToString());
+        }
+
+        private static List<string> SkillsRules(params string[] args)
+        {
+            List<string> lines = Run(args);
+            Assert.Equal("      EDUCATION      SKILLS         INTERVIEW      CANDIDATE", lines[0]);
+            int skills = lines.IndexOf("      EXPERIENCE     TESTS          SKILLS");
+            return lines.GetRange(skills + 1, lines.Count - skills - 1);
+        }
+
+        private static List<string> Run(params string[] args)
+        {
+            StringWriter output = new StringWriter();
+            TextWriter oldOutput = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, Program.Main(args));
+            }
+            finally
+            {
+                Console.SetOut(oldOutput);
+            }
+            List<string> lines = new List<string>();
+            foreach (string line in output.ToString().Split(Environment.NewLine))
+                if (line.Length > 0)
+                    lines.Add(line.TrimEnd());
+            return lines;
+        }
+    }
+}
