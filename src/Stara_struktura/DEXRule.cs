@@ -66,7 +66,8 @@ namespace DEXi
             elementaryRules.Clear();
             foreach (DecisionRule d in tmpElementaryRules)
             {
-                if (!d.inconsistent || d.target == target)
+                if (!d.inconsistent || d.target == target
+                    || !tmpElementaryRules.Exists(r => r.elementaryRule == d.elementaryRule && r.target == target))
                     elementaryRules.Add(d);
             }
         }

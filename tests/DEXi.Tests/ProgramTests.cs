@@ -40,6 +40,26 @@ namespace DEXi.Tests
         }
 
         [Fact]
+        public void DEXRulePrintsNoRuleOverAnIntervalThatExcludesItsValue()
+        {
+            List<string> lines = RunModel("<ATTRIBUTE><NAME>OFFER</NAME>" + Scale("bad", "ok", "good")
+                + "<FUNCTION><LOW>1220</LOW><HIGH>1221</HIGH></FUNCTION>"
+                + Input("SPEED", "slow", "fast") + Input("COST", "high", "low") + "</ATTRIBUTE>");
+            Assert.Equal(new string[]
+            {
+                "      SPEED          COST           OFFER",
+                "1)    fast           low            |bad|",
+                "------------------------------------------",
+                "2)    slow           high           |ok|",
+                "3)    fast           low            |ok|",
+                "------------------------------------------",
+                "4)    slow           low            |good|",
+                "5)    fast           high           |good|",
+                "------------------------------------------"
+            }, lines);
+        }
+
+        [Fact]
         public void NoModelPrintsUsageAndFails()
         {
             StringWriter error = new StringWriter();
@@ -62,6 +82,26 @@ namespace DEXi.Tests
             Assert.Equal("      EDUCATION      SKILLS         INTERVIEW      CANDIDATE", lines[0]);
             int skills = lines.IndexOf("      EXPERIENCE     TESTS          SKILLS");
             return lines.GetRange(skills + 1, lines.Count - skills - 1);
+        }
+
+        private static List<string> RunModel(string attribute, params string[] options)
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "<DEXi>" + attribute + "</DEXi>");
+            List<string> args = new List<string>(options);
+            args.Insert(0, path);
+            return Run(args.ToArray());
+        }
+
+        private static string Input(string name, params string[] values)
+        {
+            return "<ATTRIBUTE><NAME>" + name + "</NAME>" + Scale(values) + "</ATTRIBUTE>";
+        }
+
+        private static string Scale(params string[] values)
+        {
+            return "<SCALE><SCALEVALUE><NAME>" + string.Join("</NAME></SCALEVALUE><SCALEVALUE><NAME>", values)
+                + "</NAME></SCALEVALUE></SCALE>";
         }
 
         private static List<string> Run(params string[] args)
