@@ -98,7 +98,7 @@ namespace DEXi
             for (int i = 0; i < groupedElementaryRules.Count; i++)
             {
                 StringBuilder lowestArgs = new StringBuilder();
-                string restRulePart = groupedElementaryRules[i][0].elementaryRule;
+                string restRulePart = groupedElementaryRules[i].Count > 0 ? groupedElementaryRules[i][0].elementaryRule : "";
                 for (int j = 0; j < restRulePart.Length; j++)
                     lowestArgs.Append(restRulePart[j]);
                 for (int j = 1; j < groupedElementaryRules[i].Count; j++)

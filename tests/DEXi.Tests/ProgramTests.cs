@@ -60,6 +60,26 @@ namespace DEXi.Tests
         }
 
         [Fact]
+        public void JRuleLeavesAValueThatNoRuleLeadsToEmpty()
+        {
+            List<string> lines = RunModel("<ATTRIBUTE><NAME>BUY</NAME>" + Scale("no", "maybe", "yes")
+                + "<FUNCTION><LOW>200222</LOW></FUNCTION>"
+                + Input("SIZE", "small", "medium", "large") + Input("COLOUR", "red", "blue") + "</ATTRIBUTE>", "j");
+            Assert.Equal(new string[]
+            {
+                "      SIZE           COLOUR         BUY",
+                "1)    medium         red            |no|",
+                "2)    small          blue           |no|",
+                "-------------------------------------------",
+                "-------------------------------------------",
+                "3)    >=medium       blue           |yes|",
+                "4)    large          red            |yes|",
+                "5)    small          red            |yes|",
+                "-------------------------------------------"
+            }, lines);
+        }
+
+        [Fact]
         public void NoModelPrintsUsageAndFails()
         {
             StringWriter error = new StringWriter();
