@@ -110,7 +110,9 @@ namespace DEXi.Tests
             File.WriteAllText(path, "<DEXi>" + attribute + "</DEXi>");
             List<string> args = new List<string>(options);
             args.Insert(0, path);
-            return Run(args.ToArray());
+            List<string> lines = Run(args.ToArray());
+            File.Delete(path);
+            return lines;
         }
 
         private static string Input(string name, params string[] values)
