@@ -136,9 +136,9 @@ namespace DEXi
                         numberOfRules = NumberOfRules(combinationsOfRules);
                         lastState = combinationsOfRules[combinationsOfRules.Count - 1];
                         combinationsOfRules = FixCombinations(highestArguments);
-                        while (Magic(lowestArgument, lastState, numberOfRules, combinationsOfRules, 0).Equals("0"))
+                        while (ScanCombinations(lowestArgument, lastState, numberOfRules, combinationsOfRules, 0).Equals("0"))
                         {
-                            lowestArgument = Magic(lowestArgument, lastState, numberOfRules, combinationsOfRules, 1);
+                            lowestArgument = ScanCombinations(lowestArgument, lastState, numberOfRules, combinationsOfRules, 1);
                             combinationsOfRules = FindCombinations(lowestArgument, highestArguments);
                             numberOfRules = NumberOfRules(combinationsOfRules);
                             lastState = combinationsOfRules[combinationsOfRules.Count - 1];
@@ -172,7 +172,7 @@ namespace DEXi
                 combinations.Add(Convert.ToInt32(high[i]));
             return combinations;
         }
-        private string Magic(string low, int change, int nr,
+        private string ScanCombinations(string low, int change, int nr,
             List<int> combinations, int method)
         {
             StringBuilder tmp = new StringBuilder(low);
