@@ -142,17 +142,17 @@ namespace DEXi
                     {
                         boundMod.Clear();
                         boundMod.Append(high);
-                        boundMod[i] = Convert.ToChar(Convert.ToInt32(high[i]) + 1);
+                        boundMod[i] = (char)(high[i] + 1);
                         Cover(low, boundMod.ToString());
                     }
                 }
                 for (int i = 0; i < rulelength; i++)
                 {
-                    if ((Convert.ToInt32(low[i]) - 0x30) > 0)
+                    if ((low[i] - 0x30) > 0)
                     {
                         boundMod.Clear();
                         boundMod.Append(low);
-                        boundMod[i] = Convert.ToChar(Convert.ToInt32(low[i]) - 1);
+                        boundMod[i] = (char)(low[i] - 1);
                         Cover(boundMod.ToString(), high);
                     }
                 }

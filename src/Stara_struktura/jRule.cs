@@ -106,7 +106,7 @@ namespace DEXi
                     restRulePart = groupedElementaryRules[i][j].elementaryRule;
                     for (int k = 0; k < restRulePart.Length; k++)
                     {
-                        if (Convert.ToInt32(lowestArgs[k]) > Convert.ToInt32(restRulePart[k]))
+                        if (lowestArgs[k] > restRulePart[k])
                             lowestArgs[k] = restRulePart[k];
                     }
                 }
@@ -155,7 +155,7 @@ namespace DEXi
         {
             List<int> combinations = new List<int>();
             for (int i = 0; i < low.Length; i++)
-                combinations.Add(Convert.ToInt32(high[i]) - Convert.ToInt32(low[i]) + 1);
+                combinations.Add(high[i] - low[i] + 1);
             return combinations;
         }
         private int NumberOfRules(List<int> combinations)
@@ -169,7 +169,7 @@ namespace DEXi
         {
             List<int> combinations = new List<int>();
             for (int i = 0; i < high.Length; i++)
-                combinations.Add(Convert.ToInt32(high[i]));
+                combinations.Add(high[i]);
             return combinations;
         }
         private string ScanCombinations(string low, int change, int nr,
@@ -193,19 +193,19 @@ namespace DEXi
                     default:
                         break;
                 }
-                tmp[arg] = (char)(Convert.ToInt32(tmp[arg]) + 1);
+                tmp[arg] = (char)(tmp[arg] + 1);
                 if (i % change == 0)
                 {
                     for (int j = low.Length - 1; j > 0; j--)
                     {
-                        if (Convert.ToInt32(tmp[j]) >= combinations[j])
+                        if (tmp[j] >= combinations[j])
                             valid = j - 1;
                         else
                             break;
                     }
-                    tmp[valid] = (char)(Convert.ToInt32(tmp[valid]) + 1);
+                    tmp[valid] = (char)(tmp[valid] + 1);
                     for (int j = low.Length - 1; j > valid; j--)
-                        tmp[j] = (char)(Convert.ToInt32(low[j]));
+                        tmp[j] = low[j];
                 }
             }
             return "1";
